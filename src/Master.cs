@@ -258,7 +258,7 @@ public class Master : MonoBehaviour {
 				// The step wraps back to slot 0 after slot 21, so the sweep cycles through all 22
 				// points.
 				if (RandomRange >= 21) {
-					RandomRange = 0;
+					RandomRange = -1;
 				}
 				// With Quantity 75, i reaches 74 only on the last shot, so Medium is queued just
 				// as this loop ends.
@@ -449,7 +449,7 @@ public class Master : MonoBehaviour {
 		int RandomRange = 0;
 		
 		if (difficulty == "Beginner2") {
-			networkView.RPC( "RenderButtons", RPCMode.All, false, "Wave1" );
+			networkView.RPC( "RenderButtons", RPCMode.All, false, "Wave2" );
 			yield return new WaitForSeconds(5);
 			networkView.RPC( "RenderButtons", RPCMode.All, true, string.Empty );
 			yield return new WaitForSeconds(3.5f);

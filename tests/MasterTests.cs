@@ -85,11 +85,11 @@ public class MasterTests {
 		Assert.All(bullets, b => Assert.Equal("NormalBullet(Clone)", b.name));
 		Assert.Equal(new[] {12f, 15f, 16f}, bullets.Select(b => (float)Math.Round(Speed(b))).Distinct());
 		
-		// Phase4 walks the slots in order from slot 0, each firing its own way.
+		// Phase4 walks the slots in order from slot 0, each firing its own way, and slot 0 follows slot 21.
 		List<GameObject> sweep = bullets.Skip(53).ToList();
-		for (int slot = 0; slot < 22; slot++) {
-			Assert.Equal(At(Slots[slot]), sweep[slot].transform.position);
-			Assert.Equal(Direction(slot) * 16, sweep[slot].rigidbody.velocity);
+		for (int shot = 0; shot < 25; shot++) {
+			Assert.Equal(At(Slots[shot % 22]), sweep[shot].transform.position);
+			Assert.Equal(Direction(shot % 22) * 16, sweep[shot].rigidbody.velocity);
 		}
 	}
 	
@@ -118,6 +118,9 @@ public class MasterTests {
 	[Fact]
 	public void Beginner2EmitsFourSlowBulletsFromBottom0ThenStartsHard() {
 		List<Happened> events = Play(Begin(true), 123);
+		float banner = Shown(events, "waveTwoComplete");
+		Assert.Equal(banner + 3, Hidden(events, "waveTwoComplete"), 0.02f);
+		Assert.Equal(banner + 5, Shown(events, "numThree", 2), 0.02f);
 		List<Happened> emitted = events.Where(e => e.thing.name == "EmitterBullet(Clone)").ToList();
 		Assert.Equal(4, emitted.Count);
 		Assert.All(emitted, e => Assert.Equal(At("Bottom0"), e.thing.transform.position));
