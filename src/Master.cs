@@ -154,14 +154,12 @@ public class Master : MonoBehaviour {
 	/// </summary>
 	IEnumerator Lines( string difficulty ) {
 		string phase = "Phase1";
-		int count = 0;
 		int RandomRange = 0;
 		
 		if (difficulty == "Beginner") {
 			yield return new WaitForSeconds(5);
 			networkView.RPC( "RenderButtons", RPCMode.All, true, string.Empty );
 			yield return new WaitForSeconds(3.5f);
-			bool ShowBeginning = false;
 			Quantity = 75;
 			BulletSpeed = 12;
 			TimeBetweenShots = 0.4f;
@@ -446,7 +444,6 @@ public class Master : MonoBehaviour {
 		
 		string phase = "Phase1";
 		int count = 0;
-		int RandomRange = 0;
 		
 		if (difficulty == "Beginner2") {
 			networkView.RPC( "RenderButtons", RPCMode.All, false, "Wave2" );
