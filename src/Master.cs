@@ -97,7 +97,7 @@ public class Master : MonoBehaviour {
 		int count = 0;
 		for (count = 0; count < Bottom.childCount; count++) {
 			SpawnPoint = GameObject.Find("Bottom" + count).transform;
-			LinePatternPoints[count] = SpawnPoint.transform;
+			LinePatternPoints[count] = SpawnPoint;
 		}
 		int count2 = 0;
 		for (count2 = 0; count2 < Top.childCount; count2++) {
@@ -105,16 +105,16 @@ public class Master : MonoBehaviour {
 			// After its loop, count equals Bottom.childCount, so Top points are stored right after
 			// the Bottom points. With 6 bottom children, for example, "Top0" lands in slot 6. Left
 			// and Right follow in the same way.
-			LinePatternPoints[count+count2] = SpawnPoint.transform;
+			LinePatternPoints[count+count2] = SpawnPoint;
 		}
 		int count3 = 0;
 		for (count3 = 0; count3 < Left.childCount; count3++) {
 			SpawnPoint = GameObject.Find("Left" + count3).transform;
-			LinePatternPoints[count+count2+count3] = SpawnPoint.transform;
+			LinePatternPoints[count+count2+count3] = SpawnPoint;
 		}
 		for (int count4 = 0; count4 < Right.childCount; count4++) {
 			SpawnPoint = GameObject.Find("Right" + count4).transform;
-			LinePatternPoints[count+count2+count3+count4] = SpawnPoint.transform;
+			LinePatternPoints[count+count2+count3+count4] = SpawnPoint;
 		}
 		Wave = "Wave: Beginner";
 	}
@@ -494,7 +494,7 @@ public class Master : MonoBehaviour {
 	void SpawnBullet( Vector3 spawnpoint, Vector3 DirectionAngle ) {
 		// The rotation comes from the SpawnPoint field, not from the position argument, so callers
 		// set SpawnPoint before calling. The final argument is the network group.
-		GameObject Projectile = (GameObject)Network.Instantiate (CurrentBullet, spawnpoint, SpawnPoint.transform.rotation, 1);
+		GameObject Projectile = (GameObject)Network.Instantiate (CurrentBullet, spawnpoint, SpawnPoint.rotation, 1);
 		
 		// VelocityChange sets speed with no regard to mass. The resulting speed is BulletSpeed
 		// times the length of the direction vector. A direction of (1,0,1) has length about 1.41,

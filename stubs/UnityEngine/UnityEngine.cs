@@ -100,7 +100,6 @@ namespace UnityEngine {
 	
 	public class Component {
 		public GameObject gameObject { get; internal set; }
-		public Transform transform { get { return gameObject.transform; } }
 		public NetworkView networkView { get { return gameObject.GetComponent<NetworkView>(); } }
 	}
 	
