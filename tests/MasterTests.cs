@@ -1,4 +1,4 @@
-// Each of Master's jobs, through the example's arena and the stand-in's frame loop.
+// Master's waves, bullets and banners, through the example's arena and the stand-in's frame loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
